@@ -1,0 +1,16 @@
+namespace SYMETRO.WebServices {
+    using System.Net;
+    using System;
+
+
+    public class HttpConnectionTest : IConnectionTest {
+        public SYMETRO.WebServices.IConnectionResult TestInternetConnection(Uri testUri) {
+            // GetWebProxy can throw InvalidProxySettingsException here, before any thread is
+            // started.
+            WebRequest request = WebRequest.Create(testUri);
+            request.Proxy = SYMETRO.WebServices.InternetConnection.Instance.GetWebProxy();
+            SYMETRO.WebServices.HttpConnectionResult result = new HttpConnectionResult(request);
+            return result;
+        }
+    }
+}
