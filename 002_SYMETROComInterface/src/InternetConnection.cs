@@ -179,11 +179,11 @@ namespace SYMETRO.ComInterface
                     // to the internet" with type Unknown.
                     switch (cr.ProxyStatus) // check the result of the proxy connection attempt
                     {
-                        case ProxyServerStatus.Unused:
+                        case ProxyServerStatus.Unknown:
                             message = "Failed to connect to " + sourceUri.AbsoluteUri;
                             eType = EProcErrorType.Unknown;
                             break;
-                        case ProxyServerStatus.FailedToConnect:
+                        case ProxyServerStatus.AddressError:
                             // The message is picked in order of precedence: no proxy at all, then
                             // the default system proxy, then a custom URI; if a proxy exists but
                             // none of these is set, the proxy URL is reported as invalid.
@@ -205,7 +205,7 @@ namespace SYMETRO.ComInterface
                             }
                             eType=EProcErrorType.Connection;
                             break;
-                        case ProxyServerStatus.Unauthorised:
+                        case ProxyServerStatus.AuthenticationError:
                             message = "Error authenticating against the proxy server";
                             eType = EProcErrorType.ProxyAuthentication;
                             break;
