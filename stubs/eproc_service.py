@@ -176,7 +176,7 @@ class Handler(BaseHTTPRequestHandler):
             return self.answer(500, "text/xml; charset=utf-8", envelope(
                 "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>%s</faultstring>"
                 "</soap:Fault>" % escape(str(fault))))
-        except (ET.ParseError, StopIteration, TypeError):
+        except (ET.ParseError, StopIteration, TypeError, KeyError):
             return self.answer(500, "text/xml; charset=utf-8", envelope(
                 "<soap:Fault><faultcode>soap:Client</faultcode><faultstring>Malformed SOAP request"
                 "</faultstring></soap:Fault>"))
