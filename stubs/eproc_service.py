@@ -17,7 +17,7 @@ import datetime
 import os
 import re
 import secrets
-import threading
+import tempfile
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit
@@ -40,7 +40,6 @@ class EProcService:
         self.inbox = inbox
         self.outbox = outbox
         self.processed = {}
-        self.lock = threading.Lock()
 
     def call(self, name, header, args):
         user = header.get("Username")
@@ -71,7 +70,7 @@ class EProcService:
         return "".join(xml + ["</Index>"])
 
     def path_of(self, doc_id):
-        if doc_id not in dict(self.documents()):
+        if doc_id + ".xml" not in os.listdir(self.inbox):
             raise Fault("Document does not exist: " + doc_id)
         return os.path.join(self.inbox, doc_id + ".xml")
 
@@ -103,10 +102,9 @@ class EProcService:
         if root.tag.split("}")[-1] != "MC_Order_Confirm":
             raise Fault("InvalidOrderXml: the root element is not MC_Order_Confirm")
         os.makedirs(self.outbox, exist_ok=True)
-        with self.lock:
-            path = os.path.join(self.outbox, "order-%d.xml" % (len(os.listdir(self.outbox)) + 1))
-            with open(path, "w", encoding="utf-8") as f:
-                f.write(args["Document"])
+        handle, path = tempfile.mkstemp(prefix="order-", suffix=".xml", dir=self.outbox)
+        with os.fdopen(handle, "w", encoding="utf-8") as f:
+            f.write(args["Document"])
         return True
 
     def op_ResetAll(self, user, args):
@@ -173,17 +171,18 @@ class Handler(BaseHTTPRequestHandler):
             result = self.server.service.call(name, {} if header is None else children(header),
                                               children(operation))
         except Fault as fault:
-            return self.answer(500, "text/xml; charset=utf-8", envelope(
-                "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>%s</faultstring>"
-                "</soap:Fault>" % escape(str(fault))))
+            return self.fault("soap:Server", str(fault))
         except (ET.ParseError, StopIteration, TypeError, KeyError):
-            return self.answer(500, "text/xml; charset=utf-8", envelope(
-                "<soap:Fault><faultcode>soap:Client</faultcode><faultstring>Malformed SOAP request"
-                "</faultstring></soap:Fault>"))
+            return self.fault("soap:Client", "Malformed SOAP request")
         text = ("true" if result else "false") if isinstance(result, bool) else escape(result)
         self.answer(200, "text/xml; charset=utf-8", envelope(
             '<%sResponse xmlns="%s"><%sResult>%s</%sResult></%sResponse>'
             % (name, OTS, name, text, name, name)))
+
+    def fault(self, code, text):
+        self.answer(500, "text/xml; charset=utf-8", envelope(
+            "<soap:Fault><faultcode>%s</faultcode><faultstring>%s</faultstring></soap:Fault>"
+            % (code, escape(text))))
 
     def answer(self, status, content_type, data):
         self.send_response(status)
