@@ -151,9 +151,11 @@ namespace SYMETRO.ComInterface
                 return EProcErrorType.InvalidXml;
             }
             // A WebException is only taken as a connection failure here because the NotOnline and
-            // proxy cases above have already been ruled out.
+            // proxy cases above have already been ruled out; a proxy's 407 asks for its login.
             if (sourceException is System.Net.WebException)
             { // if the web page couldn't be accessed and the internet was online...
+                if (SYMETRO.WebServices.InternetConnection.GetProxyServerStatus(sourceException) == SYMETRO.WebServices.ProxyServerStatus.AuthenticationError)
+                    return EProcErrorType.ProxyAuthentication;
                 return EProcErrorType.Connection;
             }
             if (sourceException is System.UriFormatException)
