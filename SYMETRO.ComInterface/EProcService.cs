@@ -182,13 +182,13 @@ namespace SYMETRO.ComInterface
         /// <summary>
         /// The wait period before exiting the connection attempt, to begin using synchronous behaviour
         /// </summary>
-        public int Timeout { get => ((System.Web.Services.Protocols.WebClientProtocol)eProcWS).Timeout;
+        public int Timeout { get => eProcWS.Timeout;
             // The value is passed straight to WebClientProtocol.Timeout in milliseconds; that
             // property rejects negatives other than -1, and -1 means the call never times out.
             set{
                 try
-                { // gets the SOAP service...
-                    ((System.Web.Services.Protocols.WebClientProtocol)eProcWS).Timeout = value; // ... and passes the value to the server
+                {
+                    eProcWS.Timeout = value;
                 }
                 catch (Exception ex)
                 {

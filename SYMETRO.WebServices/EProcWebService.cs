@@ -56,8 +56,7 @@ namespace SYMETRO.WebServices {
             // The non-short-circuit | still runs CheckStatus, so the proxy is refreshed even when
             // the online check is overridden.
             if ((this.CheckStatus() | overrideOnline)) {
-                string xml = base.FetchIndex();
-                return xml;
+                return base.FetchIndex();
             }
             throw new NotOnlineException();
         }
@@ -68,40 +67,35 @@ namespace SYMETRO.WebServices {
 
         public new string FetchIndexFromDate(System.DateTime beginDate) {
             if (this.CheckStatus()) {
-                string xml = base.FetchIndexFromDate(beginDate);
-                return xml;
+                return base.FetchIndexFromDate(beginDate);
             }
             throw new NotOnlineException();
         }
 
         public new bool UpdateDocumentStatus(string docID, bool processed) {
             if (this.CheckStatus()) {
-                bool res = base.UpdateDocumentStatus(docID, processed);
-                return res;
+                return base.UpdateDocumentStatus(docID, processed);
             }
             throw new NotOnlineException();
         }
 
         public new string FetchDoc(string docID) {
             if (this.CheckStatus()) {
-                string res = base.FetchDoc(docID);
-                return res;
+                return base.FetchDoc(docID);
             }
             throw new NotOnlineException();
         }
 
         public new bool SendOrder(string document) {
             if (this.CheckStatus()) {
-                bool res = base.SendOrder(document);
-                return res;
+                return base.SendOrder(document);
             }
             throw new NotOnlineException();
         }
 
         public new bool ResetAll() {
             if (this.CheckStatus()) {
-                bool res = base.ResetAll();
-                return res;
+                return base.ResetAll();
             }
             throw new NotOnlineException();
         }
@@ -120,8 +114,7 @@ namespace SYMETRO.WebServices {
         private bool CheckStatus() {
             // Reapplied on each call so that proxy setting changes take effect.
             this.Proxy = SYMETRO.WebServices.InternetConnection.Instance.GetWebProxy();
-            bool status = (this.active && SYMETRO.WebServices.InternetConnection.Instance.Online);
-            return status;
+            return (this.active && SYMETRO.WebServices.InternetConnection.Instance.Online);
         }
     }
 }

@@ -49,8 +49,7 @@ namespace SYMETRO.WebServices {
             get {
                 // Waits at most 100 ms, so polling Done never blocks for long.
                 this.thread.Join(100);
-                bool res = (this.thread.ThreadState == ThreadState.Stopped);
-                return res;
+                return (this.thread.ThreadState == ThreadState.Stopped);
             }
         }
 
@@ -59,8 +58,7 @@ namespace SYMETRO.WebServices {
                 // Blocks until the test thread ends. The Join also makes the thread's writes
                 // visible here.
                 this.thread.Join();
-                bool res = this.result;
-                return res;
+                return this.result;
             }
         }
 

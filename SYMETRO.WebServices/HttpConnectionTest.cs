@@ -9,8 +9,7 @@ namespace SYMETRO.WebServices {
             // started.
             WebRequest request = WebRequest.Create(testUri);
             request.Proxy = SYMETRO.WebServices.InternetConnection.Instance.GetWebProxy();
-            SYMETRO.WebServices.HttpConnectionResult result = new HttpConnectionResult(request);
-            return result;
+            return new HttpConnectionResult(request);
         }
     }
 }

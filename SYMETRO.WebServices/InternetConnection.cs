@@ -215,8 +215,7 @@ namespace SYMETRO.WebServices {
         /// to our site, indicates success or failure.
         /// </summary>
         public IConnectionResult Test(Uri testUri) {
-            SYMETRO.WebServices.HttpConnectionTest tester = new HttpConnectionTest();
-            return tester.TestInternetConnection(testUri);
+            return new HttpConnectionTest().TestInternetConnection(testUri);
         }
 
         /// <summary>
